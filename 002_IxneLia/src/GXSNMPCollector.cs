@@ -92,7 +92,6 @@ namespace IxneLia
                 snmp.SNMPPort = Port;
                 snmp.Open();
                 GXSNMPPacket p = new GXSNMPPacket();
-                p.Command = SnmpCommand.Get;
                 // One data item is reused for every target; its OID is swapped per request.
                 GXSNMPDataItem it = new GXSNMPDataItem();
                 p.DataItems.Add(it);
@@ -100,8 +99,9 @@ namespace IxneLia
                 DataRow row = table.NewRow();
                 foreach (GXSNMPTarget target in Targets)
                 {
-                    // Resetting the items keeps each request to a single OID, since the previous
-                    // response may have left other items in the packet.
+                    // Resetting the command and the items keeps each request a Get of a single OID,
+                    // since the previous response leaves its own command and items in the packet.
+                    p.Command = SnmpCommand.Get;
                     p.DataItems.Clear();
                     p.DataItems.Add(it);
                     it.OID = target.OID;
