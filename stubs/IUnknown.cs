@@ -1,7 +1,6 @@
 // Stand-in for COM's IUnknown and ATL's smart pointers: a native pointer is a pointer to a 4-byte
 // slot that holds the id of an object in this object table, 0 for none. The table counts one
-// reference per slot, as AddRef and Release do, and forgets (and disposes) an object at 0.
-using System;
+// reference per slot, as AddRef and Release do, and forgets an object at 0.
 using System.Collections.Generic;
 
 /// <summary>
@@ -45,7 +44,7 @@ public struct IUnknown
     }
 
     /// <summary>
-    /// Counts one reference to an object down; at 0 the object is forgotten and disposed.
+    /// Counts one reference to an object down; at 0 the object is forgotten.
     /// </summary>
     public static void Release(int id)
     {
@@ -60,7 +59,8 @@ public struct IUnknown
             s_ids.Remove(value);
             s_counts.Remove(id);
         }
-        (value as IDisposable)?.Dispose();
+        // An engine session closes when its last reference goes, as a COM object's destructor runs.
+        (value as Gurux.SNMP.GuruxSNMPLib.Session)?.Dispose();
     }
 
     /// <summary>
