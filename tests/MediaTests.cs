@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Linq;
 using System.Windows.Forms;
@@ -21,8 +20,7 @@ public class MediaTests
     [Fact]
     public void SettingsGoRoundAsAString()
     {
-        IGXMedia2 media = Media("target <1>", 1161), copy = Media("", 0), loaded = Media("", 0);
-        IGXMedia2 read = Media("", 0);
+        IGXMedia2 media = Media("target <1>", 1161), copy = Media("", 0), loaded = Media("", 0), read = Media("", 0);
         read.SetSettings(media.GetSettings());
         copy.Copy(media);
         media.SaveSettings("Software\\GXSNMPTests", false);
@@ -53,7 +51,7 @@ public class MediaTests
     [Fact]
     public void ValidateGivesAMessageAFailedCheck()
     {
-        Assert.Equal(new[] { false, false }, ((string[])Media(Agent.Host, 161).Validate()).Select(string.IsNullOrEmpty).ToArray().Select(it => !it).ToArray());
+        Assert.All((string[])Media(Agent.Host, 161).Validate(), it => Assert.Empty(it));
         Assert.All((string[])Media("", 0).Validate(), it => Assert.NotEmpty(it));
         Assert.NotEmpty(((string[])Media(Agent.Host, 65536).Validate())[1]);
     }
