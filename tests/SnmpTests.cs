@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Gurux.Common;
 using Gurux.SNMP;
 using Xunit;
@@ -165,7 +167,7 @@ public class EventTests
     }
 
     [Fact]
-    public void OnErrorTellsThatTheTargetRefused()
+    public void OnErrorTellsOfARefusalOrAnUnreadableDatagram()
     {
         List<string> errors = new List<string>();
         using (GXSNMP snmp = Agent.Open(Agent.ClosedPort))
@@ -174,6 +176,20 @@ public class EventTests
             Assert.False(snmp.SendSync(Agent.Packet(SnmpCommand.Get, "1.3.6.1.2.1.1.1.0"), null, 5000));
         }
         Assert.Contains("refused", Assert.Single(errors));
+        using (UdpClient agent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+        using (GXSNMP snmp = Agent.Open(((IPEndPoint)agent.Client.LocalEndPoint).Port))
+        {
+            snmp.OnError += (sender, errorInfo) => errors.Add(errorInfo);
+            snmp.SendSync(Agent.Packet(SnmpCommand.Get, "1.3.6.1.2.1.1.1.0"), null, 1);
+            IPEndPoint client = null;
+            agent.Receive(ref client);
+            agent.Send(new byte[] { 1, 2, 3 }, 3, client);
+            for (int pos = 0; pos != 50 && errors.Count == 1; ++pos)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+        }
+        Assert.Equal("Received data is not an SNMP message.", errors.Last());
     }
 
     [Fact]
