@@ -142,7 +142,11 @@ namespace Gurux.SNMP.GuruxSNMPLib
 
         public string ErrorStatusAsString
         {
-            get { return Packet.ErrorStatus >= 0 && Packet.ErrorStatus < s_errors.Length ? s_errors[Packet.ErrorStatus] : Packet.ErrorStatus.ToString(); }
+            get
+            {
+                int status = Packet.ErrorStatus;
+                return status >= 0 && status < s_errors.Length ? s_errors[status] : status.ToString();
+            }
         }
 
         /// <summary>
@@ -294,18 +298,14 @@ namespace Gurux.SNMP.GuruxSNMPLib
             }
             Packet p = new Packet();
             pos = 0;
-            Ber.Read(msg, ref pos, out c);
-            p.Version = (int)Ber.Big(c, false);
+            p.Version = Ber.ReadInt(msg, ref pos);
             Ber.Read(msg, ref pos, out c);
             int tag = Ber.Read(msg, ref pos, out pdu);
             p.Command = tag == 167 ? 1 : tag;
             pos = 0;
-            Ber.Read(pdu, ref pos, out c);
-            p.RequestId = (int)Ber.Big(c, false);
-            Ber.Read(pdu, ref pos, out c);
-            p.ErrorStatus = (int)Ber.Big(c, false);
-            Ber.Read(pdu, ref pos, out c);
-            p.ErrorIndex = (int)Ber.Big(c, false);
+            p.RequestId = Ber.ReadInt(pdu, ref pos);
+            p.ErrorStatus = Ber.ReadInt(pdu, ref pos);
+            p.ErrorIndex = Ber.ReadInt(pdu, ref pos);
             Ber.Read(pdu, ref pos, out list);
             for (pos = 0; pos < list.Length;)
             {
@@ -440,6 +440,7 @@ namespace Gurux.SNMP.GuruxSNMPLib
                     Sink?.OnError("Received data is not an SNMP message.");
                     continue;
                 }
+                // The event gets a packet of its own, so its items are not those of the waiting request.
                 Sink?.OnReceived(IUnknown.AddRef(Packet.Parse(data)), socket.RemoteEndPoint.ToString());
                 lock (m_lock)
                 {
@@ -601,6 +602,16 @@ namespace Gurux.SNMP.GuruxSNMPLib
                 default:
                     return c;
             }
+        }
+
+        /// <summary>
+        /// Reads the signed integer at pos.
+        /// </summary>
+        public static int ReadInt(byte[] d, ref int pos)
+        {
+            byte[] c;
+            Read(d, ref pos, out c);
+            return (int)Big(c, false);
         }
 
         /// <summary>
