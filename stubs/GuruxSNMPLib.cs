@@ -280,7 +280,7 @@ namespace Gurux.SNMP.GuruxSNMPLib
             {
                 list.AddRange(Ber.Tlv(0x30, Ber.Tlv(6, Ber.Oid(it.OID)), Ber.Encode(it.Type, it.Data)));
             }
-            byte[] pdu = Ber.Tlv(Command == 1 ? 167 : Command, Ber.Int(2, RequestId), Ber.Int(2, ErrorStatus),
+            byte[] pdu = Ber.Tlv(Command, Ber.Int(2, RequestId), Ber.Int(2, ErrorStatus),
                 Ber.Int(2, ErrorIndex), Ber.Tlv(0x30, list.ToArray()));
             return Ber.Tlv(0x30, Ber.Int(2, Version), Ber.Tlv(4, Encoding.ASCII.GetBytes("public")), pdu);
         }
@@ -300,8 +300,7 @@ namespace Gurux.SNMP.GuruxSNMPLib
             pos = 0;
             p.Version = Ber.ReadInt(msg, ref pos);
             Ber.Read(msg, ref pos, out c);
-            int tag = Ber.Read(msg, ref pos, out pdu);
-            p.Command = tag == 167 ? 1 : tag;
+            p.Command = Ber.Read(msg, ref pos, out pdu);
             pos = 0;
             p.RequestId = Ber.ReadInt(pdu, ref pos);
             p.ErrorStatus = Ber.ReadInt(pdu, ref pos);

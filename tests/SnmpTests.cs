@@ -95,6 +95,28 @@ public class SnmpTests
     }
 
     [Fact]
+    public void TrapGoesOutAndIsReadAsTheTrapPdu()
+    {
+        List<SnmpCommand> received = new List<SnmpCommand>();
+        using (UdpClient manager = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+        using (GXSNMP snmp = Agent.Open(((IPEndPoint)manager.Client.LocalEndPoint).Port))
+        {
+            snmp.OnReceived += (sender, packet, senderInfo) => received.Add(packet.Command);
+            snmp.SendSync(Agent.Packet(SnmpCommand.Trap, "1.3.6.1.2.1.1.3.0"), null, 1);
+            IPEndPoint client = null;
+            byte[] trap = manager.Receive(ref client);
+            // 30 len, version 02 01 00, community 04 06 "public", then the PDU tag.
+            Assert.Equal(0xA7, trap[13]);
+            manager.Send(trap, trap.Length, client);
+            for (int pos = 0; pos != 50 && received.Count == 0; ++pos)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+        }
+        Assert.Equal(SnmpCommand.Trap, Assert.Single(received));
+    }
+
+    [Fact]
     public void UnknownObjectGivesTheAgentsError()
     {
         GXSNMPPacket packet = Agent.Packet(SnmpCommand.Get, "1.3.6.1.2.1.1.99.0");

@@ -28,7 +28,7 @@ namespace Gurux.SNMP
 		/// Command values are the protocol PDU tags that the native engine uses, so they must stay
 		/// as they are.
 		/// </summary>
-		Trap = 1,
+		Trap = 167,
 		Response = 162,
 		Bulk = 165,
 		Inform = 166,
