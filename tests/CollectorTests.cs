@@ -44,6 +44,7 @@ public class CollectorTests
         collector.CollectData(false);
         DataTable table = collector.CollectData(false).Tables[0];
         Assert.Equal(2, table.Rows.Count);
+        Assert.IsType<TimeSpan>(table.Rows[0]["Uptime"]);
         Assert.IsType<TimeSpan>(table.Rows[1]["Uptime"]);
         Assert.StartsWith("Linux", (string)table.Rows[1]["Descr"]);
         Assert.IsType<DateTime>(table.Rows[1]["TimeStamp"]);

@@ -136,9 +136,11 @@ namespace IxneLia
                                 }
                                 table.Columns.Add(new GXDataColumn(target.Name, tp, col.Color));
                                 // The earlier row was built against the old columns, so a fresh
-                                // row is taken; values already set for earlier targets in this
-                                // poll are lost.
+                                // row is taken and given the values already set for earlier
+                                // targets in this poll.
+                                DataRow old = row;
                                 row = table.NewRow();
+                                row.ItemArray = old.ItemArray;
                             }
                         }
                         row[0] = DateTime.Now;
