@@ -85,15 +85,17 @@ namespace IxneLia
         public override GXDataSet CollectData(bool force)
         {
             GXSNMP snmp = null;
+            GXSNMPPacket p = null;
+            GXSNMPDataItem it = null;
             try
             {
                 snmp = new GXSNMP();
                 snmp.HostName = HostName;
                 snmp.SNMPPort = Port;
                 snmp.Open();
-                GXSNMPPacket p = new GXSNMPPacket();
+                p = new GXSNMPPacket();
                 // One data item is reused for every target; its OID is swapped per request.
-                GXSNMPDataItem it = new GXSNMPDataItem();
+                it = new GXSNMPDataItem();
                 p.DataItems.Add(it);
                 GXDataTable table = Data.Tables[0];
                 DataRow row = table.NewRow();
@@ -164,11 +166,20 @@ namespace IxneLia
             }
             finally
             {
-                // The connection is closed even when a request times out or the device reports an
-                // error.
+                // The connection is closed and the native objects are released even when a request
+                // times out or the device reports an error.
                 if (snmp != null)
                 {
                     snmp.Close();
+                    snmp.Dispose();
+                }
+                if (p != null)
+                {
+                    p.Dispose();
+                }
+                if (it != null)
+                {
+                    it.Dispose();
                 }
             }
         }

@@ -23,7 +23,7 @@ namespace Gurux
             // The root component of the design surface is expected to be the form that owns this
             // component.
             h = (IDesignerHost)GetService(typeof(IDesignerHost));
-            f = (Form)h.RootComponent;
+            f = h.RootComponent as Form;
             if (f == null)
             {
                 throw new GXException("A Form host must be a top-level form.", null);
