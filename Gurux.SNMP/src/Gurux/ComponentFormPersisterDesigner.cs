@@ -14,16 +14,12 @@ namespace Gurux
     {
         public override void Initialize(IComponent component)
         {
-            Form f = null;
-            IDesignerHost h = null;
-
-            f = null;
             base.Initialize(component);
 
             // The root component of the design surface is expected to be the form that owns this
             // component.
-            h = (IDesignerHost)GetService(typeof(IDesignerHost));
-            f = h.RootComponent as Form;
+            IDesignerHost h = (IDesignerHost)GetService(typeof(IDesignerHost));
+            Form f = h.RootComponent as Form;
             if (f == null)
             {
                 throw new GXException("A Form host must be a top-level form.", null);

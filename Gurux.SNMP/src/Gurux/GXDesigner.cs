@@ -45,9 +45,7 @@ namespace Gurux
         {
             get
             {
-                DesignerVerbCollection verbs;
-                verbs = dvc;
-                return verbs;
+                return dvc;
             }
         }
         /// <summary>
@@ -56,20 +54,15 @@ namespace Gurux
         /// </summary>
         public void ShowAbout(object sender, EventArgs e)
         {
-            Exception err;
-
             if (Component != null)
             {
                 try
                 {
-                    object[] args;
-                    args = null;
-                    Component.GetType().InvokeMember("AboutBox", BindingFlags.InvokeMethod, System.Type.DefaultBinder, Component, args, Thread.CurrentThread.CurrentCulture);
+                    Component.GetType().InvokeMember("AboutBox", BindingFlags.InvokeMethod, System.Type.DefaultBinder, Component, null, Thread.CurrentThread.CurrentCulture);
                 }
-                catch (Exception caf)
+                catch (Exception ex)
                 {
-                    err = caf;
-                    MessageBox.Show(err.Message);
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
@@ -80,21 +73,15 @@ namespace Gurux
         /// </summary>
         public void ShowProperties(object sender, EventArgs e)
         {
-            Object[] args;
-            Exception err;
-
             if (Component != null)
             {
                 try
                 {
-                    args = new Object[1];
-                    args[0] = this.ParentComponent;
-                    Component.GetType().InvokeMember("Properties", BindingFlags.InvokeMethod, System.Type.DefaultBinder, Component, args, Thread.CurrentThread.CurrentCulture);
+                    Component.GetType().InvokeMember("Properties", BindingFlags.InvokeMethod, System.Type.DefaultBinder, Component, new object[] { this.ParentComponent }, Thread.CurrentThread.CurrentCulture);
                 }
-                catch (Exception caf)
+                catch (Exception ex)
                 {
-                    err = caf;
-                    MessageBox.Show(err.Message);
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
@@ -105,21 +92,16 @@ namespace Gurux
         /// </summary>
         public void CheckForUpdates(object sender, EventArgs e)
         {
-            Exception err;
-            GXAutoUpdate update;
-            err = null;
-
             if (Component != null)
             {
                 try
                 {
-                    update = new GXAutoUpdate();
+                    GXAutoUpdate update = new GXAutoUpdate();
                     update.CheckUpdates(IntPtr.Zero);
                 }
-                catch (Exception caf)
+                catch (Exception ex)
                 {
-                    err = caf;
-                    MessageBox.Show(err.Message);
+                    MessageBox.Show(ex.Message);
                 }
             }
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 using Gurux.Common;
-using Gurux.SNMP;
 
 namespace Gurux.SNMP
 {
@@ -88,8 +87,7 @@ namespace Gurux.SNMP
             }
             // The native SNMP pointer is at offset 16 in the holder, and the event sink pointer is
             // at offset 20 (see ReleaseSink).
-            Gurux.SNMP.GuruxSNMPLib.IGXSNMP2* pT = NativeMethods.GetSnmp((ATL.SnmpPtr*)((IntPtr)this.m_base + 16));
-            return pT;
+            return NativeMethods.GetSnmp((ATL.SnmpPtr*)((IntPtr)this.m_base + 16));
         }
 
         #region IGXComponentHost Members
@@ -102,8 +100,7 @@ namespace Gurux.SNMP
         {
 			// Gives callers the COM object behind the component so they can make calls that the
 			// wrapper does not expose.
-			object retOf = NativeMethods.GetObjectForUnknown((IUnknown*)this.GetBase());
-			return retOf;
+			return NativeMethods.GetObjectForUnknown((IUnknown*)this.GetBase());
 		}
 
 		#endregion

@@ -20,8 +20,7 @@ namespace Gurux.SNMP
             }
             // The native pointer is read from offset 16 inside the holder, so the holder layout
             // must keep that slot at that offset.
-            Gurux.SNMP.GuruxSNMPLib.IGXSNMPDataItem* pT = NativeMethods.GetDataItem((ATL.DataItemPtr*)((IntPtr)this.m_base + 16));
-            return pT;
+            return NativeMethods.GetDataItem((ATL.DataItemPtr*)((IntPtr)this.m_base + 16));
         }
 
         /// <summary>
@@ -32,8 +31,7 @@ namespace Gurux.SNMP
         {
             // Wraps the native interface as a managed object for callers that need the COM object
             // itself.
-            object retOf = NativeMethods.GetObjectForUnknown((IUnknown*)this.GetBase());
-            return retOf;
+            return NativeMethods.GetObjectForUnknown((IUnknown*)this.GetBase());
         }
 
         #region IGXComponentHost Members

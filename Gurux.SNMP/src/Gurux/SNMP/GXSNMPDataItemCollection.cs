@@ -21,8 +21,7 @@ namespace Gurux.SNMP
             }
             // The collection pointer also sits at offset 16 inside its holder, the same as the
             // other wrappers.
-            Gurux.SNMP.GuruxSNMPLib.IGXSNMPDataItemCollection* pT = NativeMethods.GetDataItemCollection((ATL.DataItemCollectionPtr*)((IntPtr)this.m_base + 16));
-			return pT;
+            return NativeMethods.GetDataItemCollection((ATL.DataItemCollectionPtr*)((IntPtr)this.m_base + 16));
 		}
 
 		/// <summary>
@@ -31,8 +30,7 @@ namespace Gurux.SNMP
 		[Description("Retrieves a reference to the underlying ActiveX control.")]
 		internal unsafe virtual object GetOcx() 
 		{
-			object retOf = NativeMethods.GetObjectForUnknown((IUnknown*)this.GetBase());
-			return retOf;
+			return NativeMethods.GetObjectForUnknown((IUnknown*)this.GetBase());
 		}
 
 		#region IGXComponentHost Members
@@ -117,8 +115,7 @@ internal partial class SnmpDataItemEnumerator : System.Collections.Generic.IEnum
     {
         get
         {
-            object key = Current;
-            return key;
+            return Current;
         }
     }
 
@@ -136,8 +133,7 @@ internal partial class SnmpDataItemEnumerator : System.Collections.Generic.IEnum
             {
                 throw new System.ObjectDisposedException(this.ToString());
             }
-            Gurux.SNMP.GXSNMPDataItem key = m_item;
-            return key;
+            return m_item;
         }
     }
 

@@ -21,8 +21,7 @@ namespace Gurux.SNMP
 				throw new System.ObjectDisposedException("GXSNMPPacket");
 			}
             // The native packet pointer is read from offset 16 inside the holder.
-            Gurux.SNMP.GuruxSNMPLib.IGXSNMPPacket* pT = NativeMethods.GetPacket((ATL.PacketPtr*)((IntPtr)this.m_base + 16));
-			return pT;
+            return NativeMethods.GetPacket((ATL.PacketPtr*)((IntPtr)this.m_base + 16));
 		}
 
         /// <summary>
@@ -31,8 +30,7 @@ namespace Gurux.SNMP
         [Description("Retrieves a reference to the underlying ActiveX control.")]
         internal unsafe object GetOcx()
         {
-            object retOf = NativeMethods.GetObjectForUnknown((IUnknown*)this.GetBase());
-            return retOf;
+            return NativeMethods.GetObjectForUnknown((IUnknown*)this.GetBase());
         }
 
         #region IGXComponentHost Members
