@@ -85,7 +85,7 @@ internal partial class MediaInfoProvider
     }
 
     /// <summary>
-    /// Bytes receievd.
+    /// Bytes received.
     /// </summary>
     public virtual UInt64 BytesReceived
     {

@@ -190,13 +190,13 @@ namespace Gurux.SNMP
         {
             get
             {
-                return get_MediaName();
+                return GetMediaName();
             }
         }
 
         void IGXMedia2.OpenMedia()
         {
-            Media2OpenMedia();
+            MediaOpenMedia();
         }
 
         bool IGXMedia2.Properties(IntPtr parentWindow)
@@ -218,7 +218,7 @@ namespace Gurux.SNMP
         {
             get
             {
-                return get_MediaMediaTypeAsString();
+                return GetMediaTypeAsString();
             }
         }
 
@@ -226,7 +226,7 @@ namespace Gurux.SNMP
         {
             get
             {
-                return get_MediaIsOpen();
+                return IsMediaOpen();
             }
         }
 

@@ -137,8 +137,8 @@ namespace Gurux.SNMP
         /// <summary>
         /// Load component's settings from the registry.
         /// </summary>
-        /// <param name="RegPath">Registry path from where to load the settings.</param>
-        /// <param name="LocalMachine">Use the local or current user's registry path.</param>
+        /// <param name="regPath">Registry path from where to load the settings.</param>
+        /// <param name="localMachine">Use the local or current user's registry path.</param>
         private void MediaLoadSettings(string regPath,
             [MarshalAs(UnmanagedType.I1)] bool localMachine)
         {
@@ -148,7 +148,7 @@ namespace Gurux.SNMP
         /// <summary>
         /// Retrieves the media's name.
         /// </summary>
-        private string get_MediaName()
+        private string GetMediaName()
         {
             return m_media.Name;
         }
@@ -156,7 +156,7 @@ namespace Gurux.SNMP
         /// <summary>
         /// Opens the component or connection.
         /// </summary>
-        private void Media2OpenMedia()
+        private void MediaOpenMedia()
         {
             m_media.OpenMedia();
         }
@@ -164,7 +164,7 @@ namespace Gurux.SNMP
         /// <summary>
         /// Get medias properties.
         /// </summary>
-        /// <param name="ParentWindow">Parent window handle.</param>
+        /// <param name="parentWindow">Parent window handle.</param>
         /// <returns>True if user accepts new settings and false if user cancels the dialog.</returns>
         [return: MarshalAs(UnmanagedType.I1)]
         private bool MediaProperties(IntPtr parentWindow)
@@ -175,8 +175,8 @@ namespace Gurux.SNMP
         /// <summary>
         /// Save component's settings to the registry.
         /// </summary>
-        /// <param name="RegPath">Registry path to where to save the settings.</param>
-        /// <param name="LocalMachine">Use the local or current user's registry path.</param>
+        /// <param name="regPath">Registry path to where to save the settings.</param>
+        /// <param name="localMachine">Use the local or current user's registry path.</param>
         private void MediaSaveSettings(string regPath,
             bool localMachine)
         {
@@ -186,7 +186,7 @@ namespace Gurux.SNMP
         /// <summary>
         /// Sends message to the server.
         /// </summary>
-        /// <param name="ptrData">Pointer to any data. For example string.</param>
+        /// <param name="data">Any data. For example string.</param>
         /// <param name="receiver">Reserved for future use.</param>
         private void MediaSend(ref object data, string receiver)
         {
@@ -196,7 +196,7 @@ namespace Gurux.SNMP
         /// <summary>
         /// Get the media's type as a string.
         /// </summary>
-        private string get_MediaMediaTypeAsString()
+        private string GetMediaTypeAsString()
         {
             return m_media.MediaTypeAsString;
         }
@@ -385,7 +385,7 @@ namespace Gurux.SNMP
         /// Returns IsShareable
         /// Tells if the media is shareable.Shareable media means that the media itself is multithreaded,
         /// realized by multidropping or for example by using UDP. In this case,
-        /// the media does not require Thread syncronization
+        /// the media does not require Thread synchronization
         /// </summary>
         ///         
         bool Gurux.Common.IGXMedia2.IsShareable
@@ -470,7 +470,7 @@ namespace Gurux.SNMP
         /// Is media opened or closed.
         /// </summary>        
         [return: MarshalAs(UnmanagedType.I1)]
-        private bool get_MediaIsOpen()
+        private bool IsMediaOpen()
         {
             return m_media.IsOpen;
         }
